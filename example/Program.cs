@@ -1,4 +1,4 @@
-// The start: plays the mod's jobs on the stand-in and prints what the mod made of each step.
+// The start: plays the mod's jobs on the stand-in and prints what the mod did.
 using Celeste;
 using Celeste.Mod;
 using Celeste.Mod.TilesetActionHelper;
@@ -8,11 +8,10 @@ using static Start;
 TilesetActionHelperModule module = LoadModule();
 Player player = new(new(8, 24));
 Level level = NewLevel(player, Controller(), Trigger(false));
-GlitchRefillController controller = level.Tracker.GetEntity<GlitchRefillController>();
+GlitchRefillController controller = ControllerIn(level);
 void Print(string step) => Console.WriteLine(
-    $"{step}: controller active={level.Tracker.GetEntity<GlitchRefillController>()?.Active}, NoRefills={level.Session.Inventory.NoRefills}, dashes={player.Dashes}");
+    $"{step}: controller active={ControllerIn(level)?.Active}, NoRefills={level.Session.Inventory.NoRefills}, dashes={player.Dashes}");
 
-// On index 40, on 7, and on 7 but 3 px from 40.
 foreach (float x in new[] { 8f, 28f, 19f })
 {
     Move(player, x);
@@ -21,9 +20,9 @@ foreach (float x in new[] { 8f, 28f, 19f })
 Move(player, -12);
 Print("player enters the trigger (state false)");
 LoadRoom(level);
-Print($"second room, none in it: same controller={level.Tracker.GetEntity<GlitchRefillController>() == controller}");
+Print($"second room, none in it: same controller={ControllerIn(level) == controller}");
 level = NewLevel(player);
-Print($"reload, none in it: new controller={level.Tracker.GetEntity<GlitchRefillController>() != controller}");
+Print($"reload, none in it: new controller={ControllerIn(level) != controller}");
 LoadRoom(level, Trigger(true));
 Print("player enters a trigger (state true)");
 foreach (Spring spring in new Spring[] { new(new(28, 24), Spring.Orientations.Floor), new(new(8, 24), Spring.Orientations.Floor), new(new(32, 4), Spring.Orientations.WallRight) })
@@ -47,6 +46,8 @@ public static class Start
         module.Load();
         return module;
     }
+
+    public static GlitchRefillController ControllerIn(Level level) => level.Tracker.GetEntity<GlitchRefillController>();
 
     public static EntityData Controller(bool invert = false, bool startInactive = false) =>
         new() { Name = "Aftermath/GlitchRefillController", Values = { ["invert"] = invert, ["startInactive"] = startInactive } };

@@ -35,7 +35,6 @@ public class Level : Scene
     public void LoadLevel(Player.IntroTypes playerIntro, bool isFromLoader) =>
         On.Celeste.Level.Wrap((self, _, _) => self.BuildRoom())(this, playerIntro, isFromLoader);
 
-    // Keeps the player and global entities; builds each new one from the class that its id names.
     private void BuildRoom()
     {
         foreach (Entity entity in Entities.ToList())
@@ -96,7 +95,7 @@ public class Trigger : Entity
     public virtual void OnEnter(Player player) { }
 }
 
-// Position is where the spring is mounted; its hitbox stands out from that surface.
+// Position is where it is mounted; the hitbox stands out from there.
 public class Spring : Entity
 {
     public enum Orientations { Floor, WallLeft, WallRight }

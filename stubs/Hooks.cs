@@ -1,4 +1,4 @@
-// Stand-in for the hooks that the mod loader generates: each wraps a game method, the latest outermost.
+// Stand-in for the hooks that the mod loader generates; the latest added is outermost.
 using Game = Celeste;
 
 namespace On.Celeste;

@@ -40,9 +40,8 @@ public class Entity
 public class Scene
 {
     internal readonly List<Entity> Entities = new();
-    public readonly Tracker Tracker;
 
-    public Scene() => Tracker = new Tracker(this);
+    public Tracker Tracker => new(this);
 
     public void Add(Entity entity)
     {

@@ -21,17 +21,16 @@ public class ModTests : IDisposable
         // Unhooked, the spring obeys the controller's flag for the player in the air.
         module.Unload();
         Assert.Equal(0, SpringDashes(Orientations.Floor, 8, 24, Controller()));
-        Assert.Null(NewLevel(player).Tracker.GetEntity<GlitchRefillController>());
+        Assert.Null(ControllerIn(NewLevel(player)));
     }
 
     [Theory]
-    [InlineData(28f, false, false, true)]
-    [InlineData(19f, false, false, false)] // 4 px to the left is on index 40
-    [InlineData(8f, true, false, true)]
-    [InlineData(28f, false, true, false)]
-    public void ControllerBlocksRefillsOffTheChosenTiles(float x, bool invert, bool startInactive, bool noRefills)
+    [InlineData(28f, false, true)]
+    [InlineData(19f, false, false)] // 4 px to the left is on index 40
+    [InlineData(8f, true, true)]
+    public void ControllerBlocksRefillsOffTheChosenTiles(float x, bool invert, bool noRefills)
     {
-        NewLevel(player, Controller(invert, startInactive));
+        NewLevel(player, Controller(invert));
         Move(player, x);
         Assert.Equal(noRefills, player.level.Session.Inventory.NoRefills);
         Assert.Equal(noRefills ? 0 : 1, player.Dashes);
@@ -43,25 +42,26 @@ public class ModTests : IDisposable
         Level level = NewLevel(player, Controller(), Trigger(false));
         Move(player, 28);
         Move(player, -12);
-        Assert.False(level.Tracker.GetEntity<GlitchRefillController>().Active || TilesetActionHelperModule.Session.glitchRefillActive
+        Assert.False(ControllerIn(level).Active || TilesetActionHelperModule.Session.glitchRefillActive
             || level.Session.Inventory.NoRefills);
     }
 
     [Fact]
     public void ControllerCarriesAcrossRoomsAndReloads()
     {
-        NewLevel(player, Controller(startInactive: true));
-        Level level = NewLevel(player);
-        GlitchRefillController rebuilt = level.Tracker.GetEntity<GlitchRefillController>();
-        Assert.False(rebuilt.Active);
+        Assert.Null(ControllerIn(NewLevel(player)));
+        Level level = NewLevel(player, Controller(startInactive: true));
+        GlitchRefillController placed = ControllerIn(level);
+        LoadRoom(level);
+        Assert.Same(placed, ControllerIn(level));
+        level = NewLevel(player);
+        Assert.False(ControllerIn(level).Active);
 
         // Had the room's active controller stayed, it would block refills on index 40.
         LoadRoom(level, Controller(invert: true));
         Move(player, 8);
         Assert.False(level.Session.Inventory.NoRefills);
         Assert.True(TilesetActionHelperModule.Session.glitchRefillInvert);
-        LoadRoom(level);
-        Assert.Same(rebuilt, level.Tracker.GetEntity<GlitchRefillController>());
     }
 
     [Fact]
@@ -69,6 +69,9 @@ public class ModTests : IDisposable
     {
         Assert.Equal(1, SpringDashes(Orientations.Floor, 28, 24));
         Assert.Equal(0, SpringDashes(Orientations.Floor, 28, 24, Controller()));
+        Assert.Equal(1, SpringDashes(Orientations.Floor, 20, 24, Controller())); // 8 px along is on index 40
+        Assert.Equal(1, SpringDashes(Orientations.Floor, 28, 24, Controller(invert: true)));
+        Assert.Equal(1, SpringDashes(Orientations.Floor, 28, 24, Controller(startInactive: true)));
         Assert.Equal(1, SpringDashes(Orientations.WallRight, 32, 4, Controller()));
         Assert.Equal(1, SpringDashes(Orientations.WallLeft, 40, 4, Controller()));
     }
