@@ -40,9 +40,12 @@ namespace Celeste.Mod.TilesetActionHelper
             base.Awake(scene);
 
             // Global tag means a room's controller can meet a carried-over one; only the tracked
-            // one stays.
-            if (scene.Tracker.GetEntity<GlitchRefillController>() != this)
+            // one stays, and takes this one's state.
+            if (scene.Tracker.GetEntity<GlitchRefillController>() is var tracked && tracked != this)
+            {
+                tracked.Active = Active;
                 RemoveSelf();
+            }
         }
 
         public override void Update()

@@ -96,8 +96,9 @@ public class TilesetActionHelperModule : EverestModule
 
         // The original handler refills dashes unless NoRefills is set, so the flag is set only
         // around that call.
+        bool noRefills = self.SceneAs<Level>().Session.Inventory.NoRefills;
         self.SceneAs<Level>().Session.Inventory.NoRefills = state;
         orig.Invoke(self, player);
-        self.SceneAs<Level>().Session.Inventory.NoRefills = !state;
+        self.SceneAs<Level>().Session.Inventory.NoRefills = noRefills;
     }
 }

@@ -17,9 +17,7 @@ namespace Celeste.Mod
 
     public static class Logger
     {
-        private static readonly Dictionary<string, LogLevel> levels = new();
-
-        public static void SetLogLevel(string tag, LogLevel level) => levels[tag] = level;
+        public static void SetLogLevel(string tag, LogLevel level) { }
     }
 }
 

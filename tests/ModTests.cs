@@ -57,10 +57,10 @@ public class ModTests : IDisposable
         level = NewLevel(player);
         Assert.False(ControllerIn(level).Active);
 
-        // Had the room's active controller stayed, it would block refills on index 40.
+        // The carried one takes the room's state, so it blocks refills on index 40.
         LoadRoom(level, Controller(invert: true));
         Move(player, 8);
-        Assert.False(level.Session.Inventory.NoRefills);
+        Assert.True(level.Session.Inventory.NoRefills);
         Assert.True(TilesetActionHelperModule.Session.glitchRefillInvert);
     }
 
